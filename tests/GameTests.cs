@@ -126,7 +126,10 @@ public class GameTests {
 		float x = first.transform.position.x;
 		Engine.Frame();
 		Assert.Equal(x - GameManager.movementSpeed, first.transform.position.x, 4);
-		Until(() => GameManager.manList.Count <= 1 && !GameManager.manList.Contains(first.gameObject));
+		Until(() => {
+			Assert.True(GameManager.manList.Count <= 1);
+			return !GameManager.manList.Contains(first.gameObject);
+		});
 		Arrive();
 		Assert.Equal("8", GameManager.ui_ManToGo.GetComponent<UnityEngine.UI.Text>().text);
 	}
