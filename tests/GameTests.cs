@@ -89,6 +89,16 @@ public class GameTests {
 		Until(() => GameManager.gameState == 3);
 	}
 
+	/// <summary>
+	/// Ten right visitors, then the frame that ends the round.
+	/// </summary>
+	private static void PassRound() {
+		for(int i = 0; i < 10; i++) {
+			Serve(-1);
+		}
+		Engine.Frame();
+	}
+
 	private static Color Colour(GameObject icon) {
 		return icon.GetComponent<SpriteRenderer>().color;
 	}
@@ -195,11 +205,12 @@ public class GameTests {
 			Answer(man, right ? -1 : man.todoList.Count - 1);
 			ToDoor(man);
 			Sprite pic = man.pic.GetComponent<SpriteRenderer>().sprite;
+			string printed = Printed(from);
 			bool tar = man.todoList.Contains(3), arrows = man.todoList.Contains(4);
-			Assert.Equal(right && tar, Printed(from).Contains("TarFX: particles played") && Printed(from).Contains("FeatherFX: particles played"));
-			Assert.Equal(right && tar, Printed(from).Contains("sound a_tarFX") && Printed(from).Contains("sound a_featherFX"));
+			Assert.Equal(right && tar, printed.Contains("TarFX: particles played") && printed.Contains("FeatherFX: particles played"));
+			Assert.Equal(right && tar, printed.Contains("sound a_tarFX") && printed.Contains("sound a_featherFX"));
 			Assert.Equal(right && tar, pic == man.img_TF01 || pic == man.img_TF02);
-			Assert.Equal(right && arrows, Printed(from).Contains("ArrowFX: particles played") && Printed(from).Contains("sound a_arrowFX"));
+			Assert.Equal(right && arrows, printed.Contains("ArrowFX: particles played") && printed.Contains("sound a_arrowFX"));
 			seen.UnionWith(man.todoList.Where(job => job > 2).Select(job => right + " " + job));
 		}
 	}
@@ -226,10 +237,7 @@ public class GameTests {
 	[Fact]
 	public void TenVisitorsEndTheRoundAndNextLevelIsSlowerWithFourIcons() {
 		Play(1);
-		for(int i = 0; i < 10; i++) {
-			Serve(-1);
-		}
-		Engine.Frame();
+		PassRound();
 		Assert.True(GameManager.ui_NextLevel.activeSelf);
 		game.NextLevel();
 		Assert.Equal(2, GameManager.level);
@@ -245,10 +253,7 @@ public class GameTests {
 	[Fact]
 	public void PassingLevelThreeWins() {
 		Play(3);
-		for(int i = 0; i < 10; i++) {
-			Serve(-1);
-		}
-		Engine.Frame();
+		PassRound();
 		Assert.True(GameManager.ui_GameOver.activeSelf);
 		Assert.Equal("HA HA HA HA ... funny!", GameManager.ui_GameOverText.GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Contains("_GameManager: sound a_win", output.ToString());
