@@ -132,6 +132,7 @@ public class GameManager : MonoBehaviour {
 		grumpiness = 0;
 		manToSpawn = 10;
 		grumpinessLimit = 5;
+		ui_Grumpiness.GetComponent<UnityEngine.UI.Text>().text = "" + grumpiness + " / " + grumpinessLimit;
 		gameState = 0;
 		spawnTimer = 0;
 		spawnTime = 2;
@@ -271,10 +272,9 @@ public class GameManager : MonoBehaviour {
 		}
 		
 		if(showKingFX == true) {
-			// Calling StopCoroutine with a new enumerator does not stop the running one, so
-			// overlapping roars can hide the sprite early.
-			StopCoroutine(Rawr());
-			StartCoroutine(Rawr());
+			// Stops the running roar, so the sprite shows a full second after the latest mood change.
+			StopCoroutine("Rawr");
+			StartCoroutine("Rawr");
 			showKingFX = false;
 		}
 	}

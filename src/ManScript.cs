@@ -23,8 +23,8 @@ public class ManScript : MonoBehaviour {
 	public List<int> todoList = new List<int>();
 	
 	/// <summary>
-	/// Static, so every visitor shares it; once set, all live visitors read input. This works
-	/// because only one visitor walks at a time.
+	/// Static, so every visitor shares it; once set, all visitors not yet at the Door read input.
+	/// This works because only one visitor walks at a time.
 	/// </summary>
 	public static bool isActive;
 	private int inputKey;
@@ -106,6 +106,8 @@ public class ManScript : MonoBehaviour {
 				audio.PlayOneShot(a_command_correct);
 			}
 			else {
+				// A job left without a key makes the visitor wrong for the effects and the Door too.
+				isOK = false;
 				GameManager.SetKingMood(1);
 				audio.PlayOneShot(a_command_wrong);
 			}
@@ -140,9 +142,11 @@ public class ManScript : MonoBehaviour {
 			// Removing the visitor here lets the next one spawn while this one is still flying
 			// off.
 			GameManager.manList.Remove(this.gameObject);
+			// Stops this visitor from reading the next visitor's keys while it flies off.
+			jobIsDone = true;
 			
-			// Each job in the list applies its own impulse, so several jobs stack forces and each
-			// starts its own KillMan.
+			// Only the first job (pass, moat or catapult) throws the visitor; tar and feather and
+			// arrows were done at the Gate.
 			foreach(int job in todoList) {
 				if(job == 1 && isOK == true) {
 					gameObject.rigidbody2D.AddForce(new Vector2(10f, -5f), ForceMode2D.Impulse);
@@ -174,7 +178,7 @@ public class ManScript : MonoBehaviour {
 					
 					StartCoroutine(KillMan());
 				}
-				else {
+				else if(job < 3) {
 					gameObject.rigidbody2D.AddForce(new Vector2(-10f, 10f), ForceMode2D.Impulse);
 					gameObject.rigidbody2D.AddTorque(50f, ForceMode2D.Impulse);
 					gameObject.GetComponent<BoxCollider2D>().enabled = false;

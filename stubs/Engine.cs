@@ -20,6 +20,7 @@ namespace UnityEngine {
 		internal class Routine {
 			public MonoBehaviour owner;
 			public IEnumerator body;
+			public string name;
 			public int resumeFrame;
 		}
 
@@ -89,8 +90,8 @@ namespace UnityEngine {
 			return mode == ForceMode2D.Impulse ? 1 : step;
 		}
 
-		internal static void Run(MonoBehaviour owner, IEnumerator body) {
-			Routine r = new Routine { owner = owner, body = body };
+		internal static void Run(MonoBehaviour owner, IEnumerator body, string name = null) {
+			Routine r = new Routine { owner = owner, body = body, name = name };
 			routines.Add(r);
 			Resume(r);
 		}

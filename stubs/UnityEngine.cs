@@ -3,6 +3,7 @@
 // and what a player would see or hear prints one line instead.
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine {
 	public class Object {
@@ -111,10 +112,17 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// Stops the routine that runs this very enumerator; a new enumerator stops nothing.
+		/// Runs this script's method of that name as a routine.
 		/// </summary>
-		public void StopCoroutine(IEnumerator routine) {
-			Engine.routines.RemoveAll(r => r.body == routine);
+		public void StartCoroutine(string methodName) {
+			Engine.Run(this, (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null), methodName);
+		}
+
+		/// <summary>
+		/// Stops this script's routines that were started by that name.
+		/// </summary>
+		public void StopCoroutine(string methodName) {
+			Engine.routines.RemoveAll(r => r.owner == this && r.name == methodName);
 		}
 	}
 

@@ -13,6 +13,8 @@ using Xunit;
 /// </summary>
 public class GameTests {
 	private StringWriter output = new StringWriter();
+	// The Door's throw for pass (and any wrong visitor), moat and catapult.
+	private static Vector2[] throws = { new Vector2(-10f, 10f), new Vector2(10f, -5f), new Vector2(40f, 35f) };
 	private GameManager game;
 
 	public GameTests() {
@@ -160,7 +162,6 @@ public class GameTests {
 	[Fact]
 	public void RightKeysTurnGreenPlayCorrectAndThrowByTheJob() {
 		string[] sounds = { "a_crash", "a_water", "a_catapult" };
-		Vector2[] throws = { new Vector2(-10f, 10f), new Vector2(10f, -5f), new Vector2(40f, 35f) };
 		Play(1);
 		for(int i = 0; i < 10; i++) {
 			int from = output.ToString().Length;
@@ -211,6 +212,7 @@ public class GameTests {
 			Assert.Equal(right && tar, printed.Contains("sound a_tarFX") && printed.Contains("sound a_featherFX"));
 			Assert.Equal(right && tar, pic == man.img_TF01 || pic == man.img_TF02);
 			Assert.Equal(right && arrows, printed.Contains("ArrowFX: particles played") && printed.Contains("sound a_arrowFX"));
+			Assert.Equal(throws[right ? man.todoList[0] : 0], man.gameObject.rigidbody2D.velocity);
 			seen.UnionWith(man.todoList.Where(job => job > 2).Select(job => right + " " + job));
 		}
 	}
@@ -219,9 +221,12 @@ public class GameTests {
 	public void AJobLeftWithoutAKeyIsWrong() {
 		Play(3);
 		ManScript man = Arrive();
+		int from = output.ToString().Length;
 		Engine.Press(KeyCode.Alpha1 + GameManager.keyList[man.todoList[0]]);
 		ToDoor(man);
 		Assert.Equal(1, GameManager.grumpiness);
+		Assert.DoesNotContain("particles played", Printed(from));
+		Assert.Equal(throws[0], man.gameObject.rigidbody2D.velocity);
 	}
 
 	[Fact]
