@@ -137,9 +137,7 @@ public class GameManager : MonoBehaviour {
 		spawnTimer = 0;
 		spawnTime = 2;
 		movementSpeed = 0.15f;
-		// Also resets to the menu state; spawnDelay is not reset here and keeps its last random
-		// value.
-		gameState = 0;
+		// spawnDelay is not reset here and keeps its last random value.
 		
 		ui_StartScreen.SetActive(true);
 		ui_IconKeyPanel.SetActive(false);
