@@ -158,9 +158,7 @@ public class GameManager : MonoBehaviour {
 	
 		// Clears visitors left from a previous run; this runs after the state changes, so Update
 		// does not spawn while it happens.
-		int heapCount = manList.Count;
-		
-		for(int i = 0; i < heapCount; i++) {
+		for(int i = 0; i < manList.Count; i++) {
 			Destroy(manList[i]);
 		}
 		manList.Clear();
